@@ -44,6 +44,12 @@ namespace BUS
             {
                 for (int i = 0; i < size; i++)
                 {
+                    // After the first generation, index 0 holds the best so far, whose error is known.
+                    if (generation > 0 && i == 0)
+                    {
+                        errors[0] = bestError;
+                        continue;
+                    }
                     Problem problem = Procedures.ConvertToSvmProb(data, DataHandlerBUS.Convert2SelectedFeatures(masks[i]));
                     errors[i] = Training.PerformCrossValidation(problem, ToParameter(powers[i]), 5);
                     if (errors[i] < bestError)
