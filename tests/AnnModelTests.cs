@@ -59,11 +59,26 @@ namespace StockForecast.Tests
 
             BagANNModelBUS loaded = new BagANNModelBUS { ModelFile = "bag.bin", MaxOutput = Max(data), MinOutput = Min(data) };
             loaded.LoadModel();
+            model.Predict(data);
+            double[] expected = data.ForecastClosePrices;
             loaded.Predict(data);
+            Assert.Equal(expected, data.ForecastClosePrices);
             double variance = TestData.Variance(data.ActualOutputs);
             double mse = new MeasureBUS().CalculateMSE(data.ActualOutputs, data.ForecastClosePrices);
             Assert.True(mse < variance / 2, "MSE " + mse + ", variance " + variance);
             Assert.True(model.MinError < variance, "cross-validation MSE " + model.MinError);
+
+            // Blocks of 0 and 10 in time order: the other folds never tell a held-out block's level,
+            // so only an epoch chosen on the held-out fold itself keeps the error below the variance.
+            ProcessedDataDTO blocks = TestData.Make(50, 3);
+            for (int i = 0; i < 50; i++)
+            {
+                blocks.Inputs[i][0] = i / 50.0;
+                blocks.ActualOutputs[i] = 10 * (i / 10 % 2);
+            }
+            BagANNModelBUS blockModel = new BagANNModelBUS { CrossFile = "cross.txt", MaxOutput = 10, MinOutput = 0 };
+            blockModel.Train(blocks);
+            Assert.True(blockModel.MinError < TestData.Variance(blocks.ActualOutputs), "cross-validation MSE " + blockModel.MinError);
         }
 
         [Fact]

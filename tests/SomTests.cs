@@ -45,10 +45,12 @@ namespace StockForecast.Tests
             double max = data.ActualOutputs.Max(), min = data.ActualOutputs.Min();
             SOM_SVR_ANNModelBUS model = new SOM_SVR_ANNModelBUS { ModelFile = "hybrid", MaxOutput = max, MinOutput = min };
 
+            model.Train(TestData.Make(140, 3, twoGroups: true));
             model.Train(data);
             model.SaveModel();
 
             Assert.True(model.SomTree.NumCluster >= 2);
+            Assert.Equal(model.SomTree.NumCluster, model.GridSvrs.Count);
             string[] experts = File.ReadAllText("hybrid\\Experts.txt").Split(' ', '\n', '\r').Where(e => e != "").ToArray();
             Assert.Equal(model.SomTree.NumCluster, experts.Length);
             Assert.All(experts, e => Assert.Contains(e, new[] { "ANN", "GridSVR" }));

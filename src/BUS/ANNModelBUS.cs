@@ -85,8 +85,6 @@ namespace BUS
                 trainingSet.Add(new TrainingSample(data.Inputs[k], new double[] { predictValue }));
             }
             
-            network.Learn(trainingSet, ANNParameterBUS.MaxEpoch);
-
             // calculate mse using 5-fold cross-validation
             int k1 = 5;
             data.ForecastClosePrices = new double[numSample];
@@ -98,25 +96,29 @@ namespace BUS
                 int startVal = (k * data.Inputs.Length / k1);
                 int endVal = ((k + 1) * data.Inputs.Length / k1);
 
-                trainingSet.Clear();
+                TrainingSet foldSet = new TrainingSet(ANNParameterBUS.InputNode, 1);
                 for (int i = 0; i < numSample; i++)
                 {
                     if (!(i >= startVal && i <= endVal))
                     {
                         double predictValue = data.ActualOutputs[i];
                         DataHandlerBUS.ScaleByMaxMin(ref predictValue, _maxOutput, _minOutput);
-                        trainingSet.Add(new TrainingSample(data.Inputs[i], new double[] { predictValue }));
+                        foldSet.Add(new TrainingSample(data.Inputs[i], new double[] { predictValue }));
                     }
                 }
-                // Learning continues on the already trained network rather than starting from a
-                // new one.
-                network.Learn(trainingSet, ANNParameterBUS.MaxEpoch);              
+                // Each fold learns on a new network, so the held-out samples are never seen.
+                network.Initialize();
+                network.Learn(foldSet, ANNParameterBUS.MaxEpoch);              
                 
                 for (int i = startVal; i < endVal; i++)
                 {
                     data.ForecastClosePrices[i] = Predict(data.Inputs[i]);
                 }
             }                
+
+            // The model itself learns on all samples.
+            network.Initialize();
+            network.Learn(trainingSet, ANNParameterBUS.MaxEpoch);
       
             MeasureBUS measure = new MeasureBUS();
             // Predict descales, so this MSE is in the original output units.

@@ -162,6 +162,12 @@ namespace BUS
                 }
             }
 
+            // Predict and SaveModel use the first numNetwork of that order, as LoadModel does.
+            BackpropagationNetwork[] selected = new BackpropagationNetwork[numNetwork];
+            for (int j = 0; j < numNetwork; j++)
+                selected[j] = networks[stt[j]];
+            networks = selected;
+
             //Cross_validating data
             int kkk = numNetwork;
 
@@ -194,7 +200,7 @@ namespace BUS
                     //Cross - Validating
                     for (int k = 0; k < trainingSet.TrainingSampleCount; k++)
                     {
-                        if (k >= nTestItems && k <= nTrainItems)
+                        if (k < nTestItems || k > nTrainItems)
                         {
                             yy[k] = data.ActualOutputs[k];
                         }
@@ -259,7 +265,7 @@ namespace BUS
 
             for (int i = 0; i < numNetwork; i++)
             {
-                bFormatter.Serialize(stream, networks[stt[i]]);
+                bFormatter.Serialize(stream, networks[i]);
             }   
             
             stream.Close();

@@ -22,8 +22,8 @@ namespace BUS
         private double _minOutput;
 
         /// <summary>
-        /// Cluster index i selects the same position in _gridSvrs, _anns and _experts. These lists
-        /// are appended to and never cleared in Train.
+        /// Cluster index i selects the same position in _gridSvrs, _anns and _experts. Train and
+        /// LoadModel start these lists anew.
         /// </summary>
         private SomTreeBUS _somTree = new SomTreeBUS();
         private List<GridSVRModelBUS> _gridSvrs = new List<GridSVRModelBUS>();
@@ -85,6 +85,9 @@ namespace BUS
         {
             _somTree.Train(data);
             ProcessedDataDTO[] dataClusters = _somTree.Cluster(data);
+            _gridSvrs = new List<GridSVRModelBUS>();
+            _anns = new List<ANNModelBUS>();
+            _experts = new List<string>();
 
             for (int i = 0; i < dataClusters.Length; i++)
             {

@@ -62,6 +62,8 @@ namespace BUS
      
         public void Train(ProcessedDataDTO data)
         {
+            _tree = new List<SomNodeBUS>();
+            _numCluster = 0;
             Recur(data, null, 0);
         }
 
@@ -172,7 +174,7 @@ namespace BUS
         }
         public void SaveModel()
         {
-            StreamWriter w = new StreamWriter(_modelFile);
+            using StreamWriter w = new StreamWriter(_modelFile);
 
             w.WriteLine(_numCluster.ToString());
             w.WriteLine(_tree.Count.ToString());
@@ -191,7 +193,7 @@ namespace BUS
         }
         public void LoadModel()
         {
-            StreamReader r = new StreamReader(_modelFile);
+            using StreamReader r = new StreamReader(_modelFile);
             string s = r.ReadLine();
             _numCluster = Convert.ToInt32(s);
             s = r.ReadLine();

@@ -69,38 +69,43 @@ namespace SVM
         {
             TemporaryCulture.Start();
 
-            StreamReader reader = new StreamReader(stream);
-
-            List<double> Y = new List<double>();
-            List<Node[]> X = new List<Node[]>();
-
-            int maxIndex = 0;
-            while (reader.Peek() > -1)
+            try
             {
-                string[] line = reader.ReadLine().Trim().Split();
+                StreamReader reader = new StreamReader(stream);
 
-                Y.Add(double.Parse(line[0]));
+                List<double> Y = new List<double>();
+                List<Node[]> X = new List<Node[]>();
 
-                int count = line.Length - 1;
-                Node[] xx = new Node[count];
-                for (int j = 0; j < count; j++)
+                int maxIndex = 0;
+                while (reader.Peek() > -1)
                 {
-                    xx[j] = new Node();
+                    string[] line = reader.ReadLine().Trim().Split();
 
-                    string[] pair = line[j + 1].Split(':');
-                    xx[j].Index = int.Parse(pair[0]);
-                    xx[j].Value = double.Parse(pair[1]);
+                    Y.Add(double.Parse(line[0]));
+
+                    int count = line.Length - 1;
+                    Node[] xx = new Node[count];
+                    for (int j = 0; j < count; j++)
+                    {
+                        xx[j] = new Node();
+
+                        string[] pair = line[j + 1].Split(':');
+                        xx[j].Index = int.Parse(pair[0]);
+                        xx[j].Value = double.Parse(pair[1]);
+                    }
+
+                    if (count > 0)
+                        maxIndex = Math.Max(maxIndex, xx[count - 1].Index);
+
+                    X.Add(xx);
                 }
 
-                if (count > 0)
-                    maxIndex = Math.Max(maxIndex, xx[count - 1].Index);
-
-                X.Add(xx);
+                return new Problem(Y.Count, Y.ToArray(), X.ToArray(), maxIndex);
             }
-
-            TemporaryCulture.Stop();
-
-            return new Problem(Y.Count, Y.ToArray(), X.ToArray(), maxIndex);
+            finally
+            {
+                TemporaryCulture.Stop();
+            }
         }
 
         public static void Write(Stream stream, Problem problem)

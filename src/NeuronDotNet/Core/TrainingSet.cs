@@ -34,10 +34,5 @@ namespace NeuronDotNet.Core
 			}
 			trainingSamples.Add(sample);
 		}
-
-		public void Clear()
-		{
-			trainingSamples.Clear();
-		}
 	}
 }
