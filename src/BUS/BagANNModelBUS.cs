@@ -11,7 +11,7 @@ namespace BUS
     {
         private BackpropagationNetwork tempNetwork;
         private BackpropagationNetwork[] networks;
-        private int[] stt;
+        private int[] ranking;
         private int numNetwork = 5;
         private string _modelFile;
         private double _minError;
@@ -86,8 +86,8 @@ namespace BUS
             SigmoidLayer hiddenLayer = new SigmoidLayer(ANNParameterBUS.HiddenNode);
             LinearLayer outputLayer = new LinearLayer(1);
 
-            BackpropagationConnector connector1 = new BackpropagationConnector(inputLayer, hiddenLayer);
-            BackpropagationConnector connector2 = new BackpropagationConnector(hiddenLayer, outputLayer);
+            new BackpropagationConnector(inputLayer, hiddenLayer);
+            new BackpropagationConnector(hiddenLayer, outputLayer);
 
             tempNetwork = new BackpropagationNetwork(inputLayer, outputLayer);
 
@@ -97,9 +97,9 @@ namespace BUS
 
             for (int i = 0; i < n; i++)
             {
-                double maxOutput = data.ActualOutputs[i];
-                DataHandlerBUS.ScaleByMaxMin(ref maxOutput, _maxOutput, _minOutput);
-                trainingSet.Add(new TrainingSample(data.Inputs[i], new double[] { maxOutput }));
+                double predictValue = data.ActualOutputs[i];
+                DataHandlerBUS.ScaleByMaxMin(ref predictValue, _maxOutput, _minOutput);
+                trainingSet.Add(new TrainingSample(data.Inputs[i], new double[] { predictValue }));
             }
 
             Stream stream = File.Open(ProgramInfo.TrainingFile("temp.txt"), FileMode.Create);
@@ -124,13 +124,13 @@ namespace BUS
 
             double[] mse = new double[ANNParameterBUS.MaxEpoch * numNetwork];
             networks = new BackpropagationNetwork[ANNParameterBUS.MaxEpoch * numNetwork];
-            stt = new int[ANNParameterBUS.MaxEpoch * numNetwork];
+            ranking = new int[ANNParameterBUS.MaxEpoch * numNetwork];
 
             MeasureBUS tool = new MeasureBUS();
             stream = File.Open(ProgramInfo.TrainingFile("temp.txt"), FileMode.Open);
             for (int j = 0; j < ANNParameterBUS.MaxEpoch * numNetwork; j++)
             {
-                stt[j] = j;
+                ranking[j] = j;
                 networks[j] = (BackpropagationNetwork)bFormatter.Deserialize(stream);
 
                 data.ForecastClosePrices = new double[n];
@@ -155,9 +155,9 @@ namespace BUS
                         mse[j] = mse[k];
                         mse[k] = x;
 
-                        int xx = stt[j];
-                        stt[j] = stt[k];
-                        stt[k] = xx;
+                        int xx = ranking[j];
+                        ranking[j] = ranking[k];
+                        ranking[k] = xx;
                     }
                 }
             }
@@ -165,21 +165,19 @@ namespace BUS
             // Predict and SaveModel use the first numNetwork of that order, as LoadModel does.
             BackpropagationNetwork[] selected = new BackpropagationNetwork[numNetwork];
             for (int j = 0; j < numNetwork; j++)
-                selected[j] = networks[stt[j]];
+                selected[j] = networks[ranking[j]];
             networks = selected;
 
             //Cross_validating data
-            int kkk = numNetwork;
-
-            int m = 5; //5-fold Cross validation
-            double[] yy = new double[n];
+            int numFold = 5; //5-fold Cross validation
+            double[] validationOutputs = new double[n];
             data.ForecastClosePrices = new double[n];
 
-            for (kkk = 0; kkk < m; kkk++)
+            for (int fold = 0; fold < numFold; fold++)
             {
 
-                int nTestItems = kkk * data.Inputs.Length / m;
-                int nTrainItems = (kkk + 1) * data.Inputs.Length / m;
+                int startVal = fold * data.Inputs.Length / numFold;
+                int endVal = (fold + 1) * data.Inputs.Length / numFold;
 
                 //Training
                 double minMSE = Double.MaxValue;
@@ -191,7 +189,7 @@ namespace BUS
                     int[] order = Helper.GetRandomOrder(trainingSet.TrainingSampleCount);
                     for (int k = 0; k < trainingSet.TrainingSampleCount; k++)
                     {
-                        if (order[k] >= nTestItems && order[k] <= nTrainItems)
+                        if (order[k] >= startVal && order[k] <= endVal)
                             continue;
                         TrainingSample sample = trainingSet[order[k]];
                         tempNetwork.Learn(sample, j, ANNParameterBUS.MaxEpoch);
@@ -200,22 +198,22 @@ namespace BUS
                     //Cross - Validating
                     for (int k = 0; k < trainingSet.TrainingSampleCount; k++)
                     {
-                        if (k < nTestItems || k > nTrainItems)
+                        if (k < startVal || k > endVal)
                         {
-                            yy[k] = data.ActualOutputs[k];
+                            validationOutputs[k] = data.ActualOutputs[k];
                         }
                         else
                         {
-                            yy[k] = tempNetwork.Run(data.Inputs[k])[0];
-                            DataHandlerBUS.DescaleByMaxMin(ref yy[k], _maxOutput, _minOutput);
+                            validationOutputs[k] = tempNetwork.Run(data.Inputs[k])[0];
+                            DataHandlerBUS.DescaleByMaxMin(ref validationOutputs[k], _maxOutput, _minOutput);
                         }
                     }
 
-                    mse[j] = tool.CalculateMSE(data.ActualOutputs, yy);
+                    mse[j] = tool.CalculateMSE(data.ActualOutputs, validationOutputs);
                     if (minMSE >= mse[j])
                     {
                         minMSE = mse[j];
-                        for (int k = nTestItems; k < nTrainItems; k++)
+                        for (int k = startVal; k < endVal; k++)
                         {
                             data.ForecastClosePrices[k] = tempNetwork.Run(data.Inputs[k])[0];
                             DataHandlerBUS.DescaleByMaxMin(ref data.ForecastClosePrices[k], _maxOutput, _minOutput);
@@ -230,7 +228,7 @@ namespace BUS
         private void SaveTrainingData(double minError)
         {
             StreamWriter w = new StreamWriter(_crossFile);
-            w.WriteLine(_minError.ToString());
+            w.WriteLine(minError.ToString());
             w.Close();
         }
         public double Predict(double[] input)
