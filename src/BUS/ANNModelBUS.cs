@@ -86,15 +86,15 @@ namespace BUS
             }
             
             // calculate mse using 5-fold cross-validation
-            int k1 = 5;
+            int numFold = 5;
             data.ForecastClosePrices = new double[numSample];
 
             // Fold bounds use integer division. For example, with 23 samples fold 1 runs from 4 to
             // 9. The last fold ends at numSample, so every sample gets exactly one forecast.
-            for (int k = 0; k < k1; k++)
+            for (int k = 0; k < numFold; k++)
             {
-                int startVal = (k * data.Inputs.Length / k1);
-                int endVal = ((k + 1) * data.Inputs.Length / k1);
+                int startVal = (k * data.Inputs.Length / numFold);
+                int endVal = ((k + 1) * data.Inputs.Length / numFold);
 
                 TrainingSet foldSet = new TrainingSet(ANNParameterBUS.InputNode, 1);
                 for (int i = 0; i < numSample; i++)
