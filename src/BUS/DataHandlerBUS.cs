@@ -196,11 +196,11 @@ namespace BUS
             StreamReader reader = new StreamReader(file);
 
             string line = reader.ReadLine();
-            string[] possSelectedFeatures = line.Split(' ');
-            int[] selectedFeatures = new int[possSelectedFeatures.Length];
+            string[] strSelectedFeatures = line.Split(' ');
+            int[] selectedFeatures = new int[strSelectedFeatures.Length];
 
             for (int i = 0; i < selectedFeatures.Length; i++)
-                selectedFeatures[i] = int.Parse(possSelectedFeatures[i]);
+                selectedFeatures[i] = int.Parse(strSelectedFeatures[i]);
 
             reader.Close();
 
@@ -237,25 +237,25 @@ namespace BUS
         /// </summary>
         public static void FilterOutlier(ProcessedDataDTO data)
         {
-            int NumSample = data.Inputs.Length;
+            int numSample = data.Inputs.Length;
             
             double mean = 0;
-            for (int k = 0; k < NumSample; k++)
+            for (int k = 0; k < numSample; k++)
                 mean += data.ActualOutputs[k];
-            mean /= NumSample;
+            mean /= numSample;
             
             double std = 0;
-            for (int k = 0; k < NumSample; k++)
+            for (int k = 0; k < numSample; k++)
                 std += Math.Pow(data.ActualOutputs[k] - mean, 2);
             // Population standard deviation, dividing by N. At least one output lies within one
             // std of the mean, so both bounds below get set whenever there is a sample.
-            std /= NumSample;
+            std /= numSample;
             std = Math.Sqrt(std);
 
             double lowerBound = double.MaxValue;
             double upperBound = double.MinValue;
 
-            for (int k = 0; k < NumSample; k++)
+            for (int k = 0; k < numSample; k++)
             {
                 // For example, with mean 10 and std 2 the band is [5, 15].
                 if (data.ActualOutputs[k] >= mean - std - 3 && data.ActualOutputs[k] <= mean + std + 3)
@@ -267,7 +267,7 @@ namespace BUS
                 }
             }
 
-            for (int k = 0; k < NumSample; k++)
+            for (int k = 0; k < numSample; k++)
             {
                 if (data.ActualOutputs[k] < mean - std - 3)
                 {
