@@ -77,8 +77,7 @@ namespace BUS
             double mape = 0;
             for (int i = 0; i < actualValues.Length; i++)
             {
-                double x = Math.Abs((actualValues[i] - forecastValues[i]) / actualValues[i]) * 100;
-                mape += x;
+                mape += Math.Abs((actualValues[i] - forecastValues[i]) / actualValues[i]) * 100;
             }
 
             mape /= actualValues.Length;
