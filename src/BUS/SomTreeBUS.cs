@@ -138,13 +138,13 @@ namespace BUS
 
         public ProcessedDataDTO[] Cluster(ProcessedDataDTO data)
         {
-            ProcessedDataDTO[] DTO = new ProcessedDataDTO[_numCluster];
+            ProcessedDataDTO[] dataClusters = new ProcessedDataDTO[_numCluster];
             List<int>[] clusterIndex = new List<int>[_numCluster];
             int inputLen = data.Inputs[0].Length;
 
             for (int i = 0; i < _numCluster; i++)
             {
-                DTO[i] = new ProcessedDataDTO();
+                dataClusters[i] = new ProcessedDataDTO();
                 clusterIndex[i] = new List<int>();
             }
 
@@ -154,23 +154,23 @@ namespace BUS
                 clusterIndex[c].Add(i);
             }
 
-            for (int i = 0; i < DTO.Length; i++)
+            for (int i = 0; i < dataClusters.Length; i++)
             {
-                DTO[i].Inputs = new double[clusterIndex[i].Count][];
-                DTO[i].ActualOutputs = new double[clusterIndex[i].Count];
+                dataClusters[i].Inputs = new double[clusterIndex[i].Count][];
+                dataClusters[i].ActualOutputs = new double[clusterIndex[i].Count];
                 for (int j = 0; j < clusterIndex[i].Count; j++)
                 {
-                    DTO[i].Inputs[j] = new double[inputLen];
+                    dataClusters[i].Inputs[j] = new double[inputLen];
                     for (int k = 0; k < inputLen; k++)
                     {
-                        DTO[i].Inputs[j][k] = data.Inputs[clusterIndex[i][j]][k];
+                        dataClusters[i].Inputs[j][k] = data.Inputs[clusterIndex[i][j]][k];
                     }
 
-                    DTO[i].ActualOutputs[j] = data.ActualOutputs[clusterIndex[i][j]];
+                    dataClusters[i].ActualOutputs[j] = data.ActualOutputs[clusterIndex[i][j]];
                 }
             }
 
-            return DTO;
+            return dataClusters;
         }
         public void SaveModel()
         {
@@ -197,21 +197,21 @@ namespace BUS
             string s = r.ReadLine();
             _numCluster = Convert.ToInt32(s);
             s = r.ReadLine();
-            int tempCount = Convert.ToInt32(s);
+            int nodeCount = Convert.ToInt32(s);
             _tree = new List<SomNodeBUS>();
 
             string modelFile = _modelFile.Replace(".txt", "");
             modelFile += "[count].txt";
 
-            for(int i=0;i<tempCount;i++)
+            for(int i=0;i<nodeCount;i++)
             {
                 SomNodeBUS item = new SomNodeBUS();
                 s=r.ReadLine();
-                string[] temp = s.Split(' ');
-                item.LeftChild=Convert.ToInt32(temp[0]);
-                item.RighChild=Convert.ToInt32(temp[1]);
-                item.LeftCluster=Convert.ToInt32(temp[2]);
-                item.RightCluster=Convert.ToInt32(temp[3]);
+                string[] items = s.Split(' ');
+                item.LeftChild=Convert.ToInt32(items[0]);
+                item.RighChild=Convert.ToInt32(items[1]);
+                item.LeftCluster=Convert.ToInt32(items[2]);
+                item.RightCluster=Convert.ToInt32(items[3]);
 
                 string fileName=modelFile.Replace("[count]",i.ToString());
                 item.Network = SomBUS.LoadModel(fileName);
