@@ -84,20 +84,20 @@ namespace SVM
                     Y.Add(double.Parse(line[0]));
 
                     int count = line.Length - 1;
-                    Node[] xx = new Node[count];
+                    Node[] nodes = new Node[count];
                     for (int j = 0; j < count; j++)
                     {
-                        xx[j] = new Node();
+                        nodes[j] = new Node();
 
                         string[] pair = line[j + 1].Split(':');
-                        xx[j].Index = int.Parse(pair[0]);
-                        xx[j].Value = double.Parse(pair[1]);
+                        nodes[j].Index = int.Parse(pair[0]);
+                        nodes[j].Value = double.Parse(pair[1]);
                     }
 
                     if (count > 0)
-                        maxIndex = Math.Max(maxIndex, xx[count - 1].Index);
+                        maxIndex = Math.Max(maxIndex, nodes[count - 1].Index);
 
-                    X.Add(xx);
+                    X.Add(nodes);
                 }
 
                 return new Problem(Y.Count, Y.ToArray(), X.ToArray(), maxIndex);
