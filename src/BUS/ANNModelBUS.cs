@@ -100,11 +100,7 @@ namespace BUS
                 for (int i = 0; i < numSample; i++)
                 {
                     if (!(i >= startVal && i <= endVal))
-                    {
-                        double predictValue = data.ActualOutputs[i];
-                        DataHandlerBUS.ScaleByMaxMin(ref predictValue, _maxOutput, _minOutput);
-                        foldSet.Add(new TrainingSample(data.Inputs[i], new double[] { predictValue }));
-                    }
+                        foldSet.Add(trainingSet[i]);
                 }
                 // Each fold learns on a new network, so the held-out samples are never seen.
                 network.Initialize();
